@@ -147,7 +147,7 @@ namespace CalendarExport
                 if (!blnFlag)
                 {
                     AppSettings.Logger.Error("CalendarToMSGConverter->convertCalToMSG :: "
-                        + AppSettings.ERRORCREATINGEMLFOLDER + "Eml Folder Path: '" + objCreateParams.TempStorageFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + AppSettings.EmlFolderName +  "'");
+                        + AppSettings.ERRORCREATINGEMLFOLDER + "Eml Folder Path: '" + objCreateParams.TempStorageFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + AppSettings.TempEmlFolderName +  "'");
                     return blnRetValue;
                 }
 
@@ -176,7 +176,7 @@ namespace CalendarExport
                 if (!blnEmlCreated)
                 {
                     AppSettings.Logger.Error("CalendarToMSGConverter->convertCalToMSG :: "
-                        + AppSettings.ERRORCREATINGEMLFILE + "Eml File Path: " + objCreateParams.TempStorageFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + AppSettings.EmlFolderName + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".eml");
+                        + AppSettings.ERRORCREATINGEMLFILE + "Eml File Path: " + objCreateParams.TempStorageFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + AppSettings.TempEmlFolderName + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".eml");
                     return blnRetValue;
                 }
 
@@ -200,7 +200,7 @@ namespace CalendarExport
                     // blnZip is reset and then set by ShortenPathIfLong. It becomes true only when
                     // the path was actually changed, and that drives the rename notification
                     // below.
-                    szOutputFilePath = objRleProcessor.ShortenPathIfLong(objCreateParams.ShortFolderPath, objCreateParams.DestinationFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + AppSettings.MSGEXTENSION, blnZip, out blnZip);
+                    szOutputFilePath = objRleProcessor.ShortenPathIfLong(objCreateParams.ShortFolderPath, objCreateParams.DestinationFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + AppSettings.MsgExtension, blnZip, out blnZip);
                    
                     blnRetValue = objRleProcessor.ConvertEmlToMsg(szEmlFileNameWithoutExtension, ref szOutputFilePath, bEnablePremiumFlag);
                    
@@ -215,7 +215,7 @@ namespace CalendarExport
                 if (blnZip & blnRetValue)
                 {
                     ExportFileInfo objInfo = new ExportFileInfo();
-                    objInfo.OriginalFileName = objCreateParams.DestinationFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + AppSettings.MSGEXTENSION;
+                    objInfo.OriginalFileName = objCreateParams.DestinationFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + AppSettings.MsgExtension;
                     objInfo.ChangedFileName = szOutputFilePath;
                     if (FileNameChanged != null)
                     {
@@ -263,12 +263,12 @@ namespace CalendarExport
                 sbContent.Append("<table border=1 align=center>");
 
                 // Rows follow the enumeration order of the dictionary. Only entries flagged
-                // blnWithinRLE are rendered.
+                // IsSelected are rendered.
                 if (_objFieldProps != null && _objFieldProps.Count > 0)
                 {
                     foreach (KeyValuePair<string, CalendarItemInfo> item in _objFieldProps)
                     {
-                        if (item.Value.blnWithinRLE)
+                        if (item.Value.IsSelected)
                         { 
                             AppendPropertyNameAndValueInHtmlFormat(objAppointmentItem, item.Value, ref sbContent); 
                         }
@@ -333,7 +333,7 @@ namespace CalendarExport
             {
                 // Field names are matched in lower case. Any name not listed falls through to a
                 // generic lookup by property name.
-                string szfieldname = objFieldProps.szFieldName.ToLower();
+                string szfieldname = objFieldProps.PropertyName.ToLower();
 
                 switch (szfieldname)
                 {
@@ -386,19 +386,19 @@ namespace CalendarExport
                         break;
                     default:
                         blnConvert = false;
-                        objValue = objRleProcessor.GetValueByObjectPropertyType(objAppointmentItem, objFieldProps.szFieldName);
+                        objValue = objRleProcessor.GetFieldValue(objAppointmentItem, objFieldProps.PropertyName);
                         // A null value from the generic lookup adds no row at all.
                         if (objValue != null)
                         {
-                            // When the configured data type is "Is Recurring" and the value is
+                            // When the configured display name is "Is Recurring" and the value is
                             // true, an extra RecurrenceString row is added right after it.
-                            if (objFieldProps.szdataType == "Is Recurring" && objValue.Equals(true))
+                            if (objFieldProps.DisplayName == "Is Recurring" && objValue.Equals(true))
                             {
-                                objRleProcessor.AppendPropertyRow(objFieldProps.szdataType, objValue, ref sbContent);
+                                objRleProcessor.AppendPropertyRow(objFieldProps.DisplayName, objValue, ref sbContent);
                                 objRleProcessor.AppendPropertyRow("RecurrenceString", objAppointmentItem.RecurrenceString, ref sbContent);                            
                             }
                             else
-                                objRleProcessor.AppendPropertyRow(objFieldProps.szdataType, objValue, ref sbContent);
+                                objRleProcessor.AppendPropertyRow(objFieldProps.DisplayName, objValue, ref sbContent);
                         }
                         break;
 
@@ -406,7 +406,7 @@ namespace CalendarExport
 
                 if (blnConvert)
                 {
-                    objRleProcessor.AppendPropertyRow(objFieldProps.szdataType
+                    objRleProcessor.AppendPropertyRow(objFieldProps.DisplayName
                         , szValue, ref sbContent);
                     
                 }

@@ -1010,7 +1010,7 @@ namespace MailExport
                 if (Convert.ToInt64(objDriveInfo.AvailableFreeSpace) < idrivefreespace)
                 {
                     RaiseLowDiskSpace();
-                    DiskSpaceState.IsLowSpace = true;
+                    DiskSpaceState.blnItemExist = true;
                 }
             }
             catch (Exception e)
