@@ -1409,7 +1409,7 @@ namespace MailExport
                         else
                             mStrSubject = objMail.Subject;
                         mStrSubject = RemoveInvalidFileNameChars(mStrSubject);
-                        string strTempOutputPath = destinationFolderPath.TrimEnd('\\') + "\\" + mStrSubject + ".eml";
+                        string strTempOutputPath = destinationFolderPath.TrimEnd('\\') + "\\" + mStrSubject + ".msg";
                         objMsgConvertor.EmlToMsg(strActualFilePath, strTempOutputPath);
 
                         objBeeMailMsg.Attachments.Add(strTempOutputPath);

@@ -1,6 +1,7 @@
 // Stand-in for Chilkat's Chilkat.Email, which is not served here: the members that MailExportHelper
 // calls, building a message with an HTML body and attachments and saving it as .eml through MimeKit.
 using MimeKit;
+using System.IO;
 
 namespace Chilkat
 {
@@ -30,7 +31,7 @@ namespace Chilkat
 
         public void AddFileAttachment(string filePath)
         {
-            _builder.Attachments.Add(filePath);
+            _builder.Attachments.Add(Path.GetFileName(filePath), File.ReadAllBytes(filePath));
         }
 
         public void SaveEml(string filePath)
