@@ -1844,7 +1844,7 @@ namespace MailExport
                 }
 
                 pstGenerator = strOPLocation + " " + showSender + " " + showTo + " " + showCC + " " + showDate + " " + showAttachment + attachmentSaveStr + " " + showSubject + " " + showImages + " -msg " + showHeader;
-                pstGenerator.Trim();
+                pstGenerator = pstGenerator.Trim();
             }
             catch (Exception e)
             {
