@@ -27,7 +27,7 @@ internal static class Program
 
         CreateParams objParams = new CreateParams();
         objParams.objGenericMsgItem = objAppointment;
-        objParams.DestinationFolderPath = args[0];
+        objParams.DestinationFolderPath = Path.GetFullPath(args[0]);
         objParams.DestinationFileNameWithoutExtension = args[1];
         objParams.TempStorageFolderPath = Path.Combine(Path.GetTempPath(), "MailExport");
         objParams.ShortFolderPath = objParams.TempStorageFolderPath;
