@@ -190,7 +190,7 @@ namespace CalendarExport
                 if (!blnRetValue)
                 {
                     Boolean bResult = objRleProcessor.ValidateParameters(objCreateParams.DestinationFolderPath, objCreateParams.DestinationFileNameWithoutExtension, objCreateParams.objGenericMsgItem);
-                    if (!blnElementStatus)
+                    if (!bResult)
                     {
                         return blnRetValue;
                     }
@@ -222,9 +222,6 @@ namespace CalendarExport
                         FileNameChanged(objInfo);
                     }
                 }
-                // The temporary EML is deleted only on the normal path. Early returns and
-                // exceptions leave it in the temporary folder.
-                objRleProcessor.DeleteFile(szEmlFileNameWithoutExtension);
             }
             catch (Exception ex)
             {
@@ -233,6 +230,8 @@ namespace CalendarExport
             }
             finally
             {
+                // The temporary EML is deleted on every path, including early returns and exceptions.
+                objRleProcessor.DeleteFile(szEmlFileNameWithoutExtension);
                 objCreateParams = null;
                 szOutputFilePath = null;
                 szEmlFilePath = null;
@@ -258,8 +257,8 @@ namespace CalendarExport
             {
                 objRleProcessor.AddHtmlHeader(szCssStyleSheetFilePath, ref sbContent);
 
-                // The subject is appended as is, without HTML encoding.
-                sbContent.Append("<h1 align=center>" + objAppointmentItem.Subject + "</h1>");
+                // The subject is HTML-encoded, so its text shows as written.
+                sbContent.Append("<h1 align=center>" + System.Net.WebUtility.HtmlEncode(objAppointmentItem.Subject) + "</h1>");
                 sbContent.Append("<table border=1 align=center>");
 
                 // Rows follow the enumeration order of the dictionary. Only entries flagged
@@ -327,6 +326,7 @@ namespace CalendarExport
         {
             string szValue = null;
             bool blnConvert = false;
+            bool blnIsHtml = false;
             object objValue = null;
           
             try
@@ -343,6 +343,7 @@ namespace CalendarExport
                         // szValue as the value, even when szValue is null.
                         blnConvert = true;
                         szValue = objRleProcessor.ConvertRtfToHtml(objAppointmentItem.RTFBody);
+                        blnIsHtml = !string.IsNullOrEmpty(szValue);
                         // If the RTF cannot be converted to HTML, plain text extracted from the
                         // same RTF is used instead.
                         if (string.IsNullOrEmpty(szValue))
@@ -361,6 +362,7 @@ namespace CalendarExport
                         break;
                     case "recurrencetype":
                         szValue = objRleProcessor.GetRecurrenceTypeName(objAppointmentItem.RecurrenceType);
+                        blnConvert = true;
                         break;
                     case "recurrenceobject":
                         blnConvert = false;
@@ -407,7 +409,7 @@ namespace CalendarExport
                 if (blnConvert)
                 {
                     objRleProcessor.AppendPropertyRow(objFieldProps.DisplayName
-                        , szValue, ref sbContent);
+                        , szValue, ref sbContent, blnIsHtml);
                     
                 }
             }

@@ -722,7 +722,7 @@ namespace MailExport
                         else
                         {
                             string outputFilePathWithoutChange = targetFilePath;
-                            outputFilePathWithoutChange = outputFilePathWithoutChange.Remove(outputFilePathWithoutChange.IndexOf(".msg"), 4);
+                            outputFilePathWithoutChange = outputFilePathWithoutChange.Remove(outputFilePathWithoutChange.LastIndexOf(".msg"), 4);
                             int duplicateFileIndex = 0;
 
                             while (File.Exists(outputFilePathWithoutChange + "(" + (++duplicateFileIndex).ToString() + ").msg"))
@@ -941,7 +941,7 @@ namespace MailExport
                 }
                 else
                 {
-                    mStrHtmlBody = "<html><body>" + AppSettings.BodyInsertHtml + "</html></body>";
+                    mStrHtmlBody = "<html><body>" + AppSettings.BodyInsertHtml + "</body></html>";
                 }
 
                 objChkEmail.SetHtmlBody(mStrHtmlBody);
@@ -2157,7 +2157,7 @@ namespace MailExport
             }
         }
 
-        internal void AppendPropertyRow(string strPropertyName, object fieldValue, ref StringBuilder strbuild_Html)
+        internal void AppendPropertyRow(string strPropertyName, object fieldValue, ref StringBuilder strbuild_Html, bool blnIsHtml = false)
         {
             try
             {
@@ -2179,7 +2179,7 @@ namespace MailExport
                     if (!string.IsNullOrEmpty(strFieldValue))
                     {
                         strbuild_Html.Append("<tr>");
-                        strFieldValue = "<td nowrap><B>" + strPropertyName + "</B></td><td>" + strFieldValue + "</td>";
+                        strFieldValue = "<td nowrap><B>" + System.Net.WebUtility.HtmlEncode(strPropertyName) + "</B></td><td>" + (blnIsHtml ? strFieldValue : System.Net.WebUtility.HtmlEncode(strFieldValue)) + "</td>";
                         strbuild_Html.Append(strFieldValue);
                         strbuild_Html.Append("</tr>");
                     }

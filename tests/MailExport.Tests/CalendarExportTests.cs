@@ -1,7 +1,9 @@
 using CalendarExport;
 using MsgReader.Outlook;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.Writer;
@@ -44,6 +46,28 @@ namespace MailExport.Tests
             Assert.True(objConverter.SaveCalendar(Params(strOut, "Team Meeting"), out strPath, true));
             Assert.Equal(strOut + "\\Team Meeting(1).msg", strPath);
             Assert.Empty(Directory.GetFiles(Path.Combine(Dir, "temp", AppSettings.TempEmlFolderName)));
+        }
+
+        [Fact]
+        public void SaveCalendar_WritesARowForEachSelectedField_WithTheItemsTextEncoded()
+        {
+            CalendarToMsgConverter objConverter = new CalendarToMsgConverter();
+            // The field list is a protected file that no test can read: it is put in as it would be loaded.
+            Dictionary<string, CalendarItemInfo> fields = new Dictionary<string, CalendarItemInfo>();
+            foreach (string strName in new[] { "Subject", "RecurrenceType" })
+                fields.Add(strName, new CalendarItemInfo { PropertyName = strName, DisplayName = "Shown " + strName, IsSelected = true });
+            typeof(CalendarToMsgConverter).GetField("_objFieldProps", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objConverter, fields);
+            CreateParams objParams = Params(Path.Combine(Dir, "out"), "Budget");
+            ((AppointmentItem)objParams.objGenericMsgItem).Subject = "Budget <draft> & notes";
+            ((AppointmentItem)objParams.objGenericMsgItem).RecurrenceType = 1;
+
+            Assert.True(objConverter.SaveCalendar(objParams, out string strPath, true));
+            using (Storage.Message objMsg = new Storage.Message(strPath))
+            {
+                Assert.Contains("<h1 align=center>Budget &lt;draft&gt; &amp; notes</h1>", objMsg.BodyHtml);
+                Assert.Contains("<tr><td nowrap><B>Shown Subject</B></td><td>Budget &lt;draft&gt; &amp; notes</td></tr>"
+                    + "<tr><td nowrap><B>Shown RecurrenceType</B></td><td>Weekly</td></tr>", objMsg.BodyHtml);
+            }
         }
 
         [Fact]
