@@ -21,7 +21,7 @@ namespace CalendarExport
         /// </summary>
         Boolean bEnablePremiumFlag = false;
         public event ExportFileNameChanged FileNameChanged;
-        MailExportHelper objRleProcessor = null;
+        MailExportHelper objExportHelper = null;
         Dictionary<string, CalendarItemInfo> _objFieldProps = null;
 
         public CalendarToMsgConverter()
@@ -29,15 +29,15 @@ namespace CalendarExport
             try
             {
                 log4net.Config.XmlConfigurator.Configure();
-                objRleProcessor = new MailExportHelper();
+                objExportHelper = new MailExportHelper();
                 // LowDiskSpace from the helper is passed on as FullInfoRequested, so callers can
                 // react without subscribing to the helper themselves.
-                objRleProcessor.LowDiskSpace += new MailExportHelper.LowDiskSpaceHandler(objMethods_eDrive);
+                objExportHelper.LowDiskSpace += new MailExportHelper.LowDiskSpaceHandler(objExportHelper_LowDiskSpace);
                 _objFieldProps = new Dictionary<string, CalendarItemInfo>();
                 // The field list is loaded once per converter from the XML folder under the
                 // application path. If loading fails, the error is only logged. The dictionary may
                 // then be null or empty, and the HTML table is built with no property rows.
-                _objFieldProps = objRleProcessor.GetPropertyDetailsFromXml(objRleProcessor.GetApplicationPath() + "\\XML\\" + AppSettings.strFILENAME_XML_FILEINFO);
+                _objFieldProps = objExportHelper.GetPropertyDetailsFromXml(objExportHelper.GetApplicationPath() + "\\XML\\" + AppSettings.strFILENAME_XML_FILEINFO);
             }
             catch (Exception ex)
             {
@@ -46,7 +46,7 @@ namespace CalendarExport
             }
         }
 
-        void objMethods_eDrive()
+        void objExportHelper_LowDiskSpace()
         {
             try
             {
@@ -65,27 +65,27 @@ namespace CalendarExport
         /// Method to Save Calendar to .Msg Format
         /// </summary>
         /// <param name="objCreateParams">Parameters holding the item, the destination and the temporary storage paths</param>
-        /// <param name="szErrMsg">Output file path when the file had to be saved under another name</param>
+        /// <param name="szRetryFilePath">Output file path of the retry, which runs when the first save fails</param>
         /// <param name="bEnablePremium">Premium Flag to be passed from Calling application</param>
         /// <returns>True when the message file was saved</returns>
-        internal Boolean SaveCalendar(CreateParams objCreateParams, out string szErrMsg, Boolean bEnablePremium)
+        internal Boolean SaveCalendar(CreateParams objCreateParams, out string szRetryFilePath, Boolean bEnablePremium)
         {
             Boolean blnRetValue = false;
             bEnablePremiumFlag = bEnablePremium;          
-            szErrMsg = null;
+            szRetryFilePath = null;
 
             try
             {
                 // The space check runs only in premium mode. It gets the destination folder and
                 // the appointment's Size, so it can raise LowDiskSpace before anything is written.
                 if (bEnablePremiumFlag)
-                    objRleProcessor.CheckMinimumSpaceAvailable(objCreateParams.DestinationFolderPath, ((AppointmentItem)objCreateParams.objGenericMsgItem).Size);
+                    objExportHelper.CheckMinimumSpaceAvailable(objCreateParams.DestinationFolderPath, ((AppointmentItem)objCreateParams.objGenericMsgItem).Size);
 
                 // DiskSpaceState.blnItemExist is shared state that the space check can set. While
                 // it is set, no file is written and the method returns false. It is cleared on
                 // every call that gets this far, so one skipped item does not block the next one.
                 if (!DiskSpaceState.blnItemExist)
-                    blnRetValue = CreateAndSaveToMsg(objCreateParams, out szErrMsg);
+                    blnRetValue = CreateAndSaveToMsg(objCreateParams, out szRetryFilePath);
 
                 // The flag is cleared whether or not a conversion ran. If an exception is thrown
                 // earlier in the try block, this line is skipped and the flag stays as it was.
@@ -105,33 +105,33 @@ namespace CalendarExport
         }
 
 
-        private Boolean CreateAndSaveToMsg(CreateParams objCreateParams, out string szErrMsg)
+        private Boolean CreateAndSaveToMsg(CreateParams objCreateParams, out string szRetryFilePath)
         {
             Boolean blnRetValue = false;
-            Boolean blnElementStatus = false;
+            Boolean blnIsValidParameters = false;
             string szOutputFilePath = null;
-            Boolean blnFlag = false;
+            Boolean blnEmlFolderCreated = false;
+            string szEmlFolderPath = null;
             string szEmlFilePath = null;
-            string szEmlFileNameWithoutExtension = null;
             Boolean blnEmlCreated = false;
-            Boolean blnZip = false;
-            szErrMsg = null;
+            Boolean blnIsShortPath = false;
+            szRetryFilePath = null;
 
             try
             {               
-                blnElementStatus =
-                    objRleProcessor.ValidateExtendedParameters(objCreateParams.DestinationFolderPath, objCreateParams.DestinationFileNameWithoutExtension, objCreateParams.objGenericMsgItem, objCreateParams.TempStorageFolderPath);
+                blnIsValidParameters =
+                    objExportHelper.ValidateExtendedParameters(objCreateParams.DestinationFolderPath, objCreateParams.DestinationFileNameWithoutExtension, objCreateParams.objGenericMsgItem, objCreateParams.TempStorageFolderPath);
                 // The destination folder is recorded in shared disk-space state before the
                 // validation result is checked, so it is set even for items that are rejected.
                 DiskSpaceState.szCalendarPath = objCreateParams.DestinationFolderPath;
-                if (!blnElementStatus)
+                if (!blnIsValidParameters)
                 {
                     return blnRetValue;
                 }
 
                 // Invalid file-name characters are stripped before the name is used for the
                 // temporary EML file and the output MSG path.
-                objCreateParams.DestinationFileNameWithoutExtension = objRleProcessor.RemoveInvalidFileNameChars(objCreateParams.DestinationFileNameWithoutExtension);
+                objCreateParams.DestinationFileNameWithoutExtension = objExportHelper.RemoveInvalidFileNameChars(objCreateParams.DestinationFileNameWithoutExtension);
 
                 string szHtmlMsgBody = GetPropertiesInHtmlFormat(((AppointmentItem)objCreateParams.objGenericMsgItem), objCreateParams.CssStyleSheetFilePath);
 
@@ -142,9 +142,9 @@ namespace CalendarExport
                     return blnRetValue;
                 }
 
-                szEmlFilePath = objRleProcessor.CreateTempEmlFolder(objCreateParams.TempStorageFolderPath, out blnFlag);
+                szEmlFolderPath = objExportHelper.CreateTempEmlFolder(objCreateParams.TempStorageFolderPath, out blnEmlFolderCreated);
 
-                if (!blnFlag)
+                if (!blnEmlFolderCreated)
                 {
                     AppSettings.Logger.Error("CalendarToMSGConverter->convertCalToMSG :: "
                         + AppSettings.ERRORCREATINGEMLFOLDER + "Eml Folder Path: '" + objCreateParams.TempStorageFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + AppSettings.TempEmlFolderName +  "'");
@@ -156,17 +156,17 @@ namespace CalendarExport
                 // argument false. If the first attempt had already succeeded, its result is kept.
                 try
                 {
-                    szEmlFileNameWithoutExtension =
-                    objRleProcessor.CreateTempEmlFileWithHtmlBody(szHtmlMsgBody, ((GenericMessageItem)(AppointmentItem)objCreateParams.objGenericMsgItem).Attachments,
-                    objCreateParams.TempStorageFolderPath, szEmlFilePath, objCreateParams.DestinationFileNameWithoutExtension, out blnEmlCreated);
+                    szEmlFilePath =
+                    objExportHelper.CreateTempEmlFileWithHtmlBody(szHtmlMsgBody, objCreateParams.objGenericMsgItem.Attachments,
+                    objCreateParams.TempStorageFolderPath, szEmlFolderPath, objCreateParams.DestinationFileNameWithoutExtension, out blnEmlCreated);
                 }
                 catch 
                 {
                     if (!blnEmlCreated)
                     {
-                        szEmlFileNameWithoutExtension =
-                            objRleProcessor.CreateTempEmlFile(szHtmlMsgBody, ((GenericMessageItem)(AppointmentItem)objCreateParams.objGenericMsgItem).Attachments,
-                            objCreateParams.TempStorageFolderPath, szEmlFilePath, objCreateParams.DestinationFileNameWithoutExtension, out blnEmlCreated, false);
+                        szEmlFilePath =
+                            objExportHelper.CreateTempEmlFile(szHtmlMsgBody, objCreateParams.objGenericMsgItem.Attachments,
+                            objCreateParams.TempStorageFolderPath, szEmlFolderPath, objCreateParams.DestinationFileNameWithoutExtension, out blnEmlCreated, false);
                     }
                 }
             
@@ -182,37 +182,36 @@ namespace CalendarExport
 
                
                 blnRetValue =
-                    objRleProcessor.SaveMailAsMsg(szEmlFileNameWithoutExtension, objCreateParams.TempStorageFolderPath, szOutputFilePath, bEnablePremiumFlag);
+                    objExportHelper.SaveMailAsMsg(szEmlFilePath, objCreateParams.TempStorageFolderPath, szOutputFilePath, bEnablePremiumFlag);
 
                 // When the first save fails, the name is cleaned again and the target path is
                 // passed through ShortenPathIfLong with ShortFolderPath. The conversion is then
                 // retried with ConvertEmlToMsg, which may change szOutputFilePath through ref.
                 if (!blnRetValue)
                 {
-                    Boolean bResult = objRleProcessor.ValidateParameters(objCreateParams.DestinationFolderPath, objCreateParams.DestinationFileNameWithoutExtension, objCreateParams.objGenericMsgItem);
+                    Boolean bResult = objExportHelper.ValidateParameters(objCreateParams.DestinationFolderPath, objCreateParams.DestinationFileNameWithoutExtension, objCreateParams.objGenericMsgItem);
                     if (!bResult)
                     {
                         return blnRetValue;
                     }
 
-                    objCreateParams.DestinationFileNameWithoutExtension = objRleProcessor.RemoveInvalidFileNameChars(objCreateParams.DestinationFileNameWithoutExtension);
-                    blnZip = false;
-                    // blnZip is reset and then set by ShortenPathIfLong. It becomes true only when
-                    // the path was actually changed, and that drives the rename notification
+                    objCreateParams.DestinationFileNameWithoutExtension = objExportHelper.RemoveInvalidFileNameChars(objCreateParams.DestinationFileNameWithoutExtension);
+                    blnIsShortPath = false;
+                    // blnIsShortPath is reset and then set by ShortenPathIfLong. It becomes true only
+                    // when the path was actually changed, and that drives the rename notification
                     // below.
-                    szOutputFilePath = objRleProcessor.ShortenPathIfLong(objCreateParams.ShortFolderPath, objCreateParams.DestinationFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + AppSettings.MsgExtension, blnZip, out blnZip);
+                    szOutputFilePath = objExportHelper.ShortenPathIfLong(objCreateParams.ShortFolderPath, objCreateParams.DestinationFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + AppSettings.MsgExtension, blnIsShortPath, out blnIsShortPath);
                    
-                    blnRetValue = objRleProcessor.ConvertEmlToMsg(szEmlFileNameWithoutExtension, ref szOutputFilePath, bEnablePremiumFlag);
+                    blnRetValue = objExportHelper.ConvertEmlToMsg(szEmlFilePath, ref szOutputFilePath, bEnablePremiumFlag);
                    
-                    // szErrMsg receives the output path of the retry, even when the retry fails.
-                    // It is not an error text.
-                    szErrMsg = szOutputFilePath;
+                    // szRetryFilePath receives the output path of the retry, even when the retry fails.
+                    szRetryFilePath = szOutputFilePath;
                 }
                 // The non-short-circuit & evaluates both flags. A rename is reported only when the
                 // path was shortened and the retry succeeded. For example, the original path
                 // "D:\Out\Meeting.msg" and a shortened output path are both passed to
                 // FileNameChanged.
-                if (blnZip & blnRetValue)
+                if (blnIsShortPath & blnRetValue)
                 {
                     ExportFileInfo objInfo = new ExportFileInfo();
                     objInfo.OriginalFileName = objCreateParams.DestinationFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + AppSettings.MsgExtension;
@@ -231,11 +230,11 @@ namespace CalendarExport
             finally
             {
                 // The temporary EML is deleted on every path, including early returns and exceptions.
-                objRleProcessor.DeleteFile(szEmlFileNameWithoutExtension);
+                objExportHelper.DeleteFile(szEmlFilePath);
                 objCreateParams = null;
                 szOutputFilePath = null;
+                szEmlFolderPath = null;
                 szEmlFilePath = null;
-                szEmlFileNameWithoutExtension = null;
             }
             return blnRetValue;
         }
@@ -255,7 +254,7 @@ namespace CalendarExport
             StringWriter objWriter = null;
             try
             {
-                objRleProcessor.AddHtmlHeader(szCssStyleSheetFilePath, ref sbContent);
+                objExportHelper.AddHtmlHeader(szCssStyleSheetFilePath, ref sbContent);
 
                 // The subject is HTML-encoded, so its text shows as written.
                 sbContent.Append("<h1 align=center>" + System.Net.WebUtility.HtmlEncode(objAppointmentItem.Subject) + "</h1>");
@@ -274,7 +273,7 @@ namespace CalendarExport
                     }
                 }
                 
-                objRleProcessor.AddHtmlFooter(ref sbContent);
+                objExportHelper.AddHtmlFooter(ref sbContent);
 
                 objReader = new StringReader(sbContent.ToString());
                 objWriter = new StringWriter();
@@ -342,13 +341,13 @@ namespace CalendarExport
                         // blnConvert marks the cases that add their row after the switch with
                         // szValue as the value, even when szValue is null.
                         blnConvert = true;
-                        szValue = objRleProcessor.ConvertRtfToHtml(objAppointmentItem.RTFBody);
+                        szValue = objExportHelper.ConvertRtfToHtml(objAppointmentItem.RTFBody);
                         blnIsHtml = !string.IsNullOrEmpty(szValue);
                         // If the RTF cannot be converted to HTML, plain text extracted from the
                         // same RTF is used instead.
                         if (string.IsNullOrEmpty(szValue))
                         {
-                            szValue = objRleProcessor.ConvertRtfToPlainText(objAppointmentItem.RTFBody);
+                            szValue = objExportHelper.ConvertRtfToPlainText(objAppointmentItem.RTFBody);
                         }
 
                         break;
@@ -357,38 +356,38 @@ namespace CalendarExport
                         szValue = objAppointmentItem.RTFBody;
                         break;
                     case "attachments":
-                        szValue = objRleProcessor.GetAttachmentNames(((GenericMessageItem)objAppointmentItem).Attachments);
+                        szValue = objExportHelper.GetAttachmentNames(objAppointmentItem.Attachments);
                         blnConvert = true;
                         break;
                     case "recurrencetype":
-                        szValue = objRleProcessor.GetRecurrenceTypeName(objAppointmentItem.RecurrenceType);
+                        szValue = objExportHelper.GetRecurrenceTypeName(objAppointmentItem.RecurrenceType);
                         blnConvert = true;
                         break;
                     case "recurrenceobject":
                         blnConvert = false;
                         // Recurrence details are written straight into the builder by the helper,
                         // using the full field list. No separate row is added here.
-                        objRleProcessor.AppendRecurrenceProperties(objAppointmentItem.RecurrenceObject, ref sbContent, _objFieldProps);
+                        objExportHelper.AppendRecurrenceProperties(objAppointmentItem.RecurrenceObject, ref sbContent, _objFieldProps);
                         break;
                     case "busystatus":
-                        szValue = objRleProcessor.GetFreeBusyStatusName(objAppointmentItem.BusyStatus);
+                        szValue = objExportHelper.GetFreeBusyStatusName(objAppointmentItem.BusyStatus);
                         blnConvert = true;
                         break;
                     case "appoinmenttype":
-                        szValue = objRleProcessor.GetAppointmentTypeName(objAppointmentItem.AppoinmentType);
+                        szValue = objExportHelper.GetAppointmentTypeName(objAppointmentItem.AppoinmentType);
                         blnConvert = true;
                         break;
                     case "ipmclass":
-                        szValue = objRleProcessor.GetOutlookItemTypeName(((GenericMessageItem)objAppointmentItem).IPMClass);
+                        szValue = objExportHelper.GetOutlookItemTypeName(objAppointmentItem.IPMClass);
                         blnConvert = true;
                         break;
                     case "importance":
-                        szValue = objRleProcessor.GetImportanceName(objAppointmentItem.Importance);
+                        szValue = objExportHelper.GetImportanceName(objAppointmentItem.Importance);
                         blnConvert = true;
                         break;
                     default:
                         blnConvert = false;
-                        objValue = objRleProcessor.GetFieldValue(objAppointmentItem, objFieldProps.PropertyName);
+                        objValue = objExportHelper.GetFieldValue(objAppointmentItem, objFieldProps.PropertyName);
                         // A null value from the generic lookup adds no row at all.
                         if (objValue != null)
                         {
@@ -396,11 +395,11 @@ namespace CalendarExport
                             // true, an extra RecurrenceString row is added right after it.
                             if (objFieldProps.DisplayName == "Is Recurring" && objValue.Equals(true))
                             {
-                                objRleProcessor.AppendPropertyRow(objFieldProps.DisplayName, objValue, ref sbContent);
-                                objRleProcessor.AppendPropertyRow("RecurrenceString", objAppointmentItem.RecurrenceString, ref sbContent);                            
+                                objExportHelper.AppendPropertyRow(objFieldProps.DisplayName, objValue, ref sbContent);
+                                objExportHelper.AppendPropertyRow("RecurrenceString", objAppointmentItem.RecurrenceString, ref sbContent);                            
                             }
                             else
-                                objRleProcessor.AppendPropertyRow(objFieldProps.DisplayName, objValue, ref sbContent);
+                                objExportHelper.AppendPropertyRow(objFieldProps.DisplayName, objValue, ref sbContent);
                         }
                         break;
 
@@ -408,7 +407,7 @@ namespace CalendarExport
 
                 if (blnConvert)
                 {
-                    objRleProcessor.AppendPropertyRow(objFieldProps.DisplayName
+                    objExportHelper.AppendPropertyRow(objFieldProps.DisplayName
                         , szValue, ref sbContent, blnIsHtml);
                     
                 }
