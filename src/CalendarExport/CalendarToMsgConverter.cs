@@ -81,15 +81,15 @@ namespace CalendarExport
                 if (bEnablePremiumFlag)
                     objExportHelper.CheckMinimumSpaceAvailable(objCreateParams.DestinationFolderPath, ((AppointmentItem)objCreateParams.objGenericMsgItem).Size);
 
-                // DiskSpaceState.blnItemExist is shared state that the space check can set. While
+                // DiskSpaceState.IsLowSpace is shared state that the space check can set. While
                 // it is set, no file is written and the method returns false. It is cleared on
                 // every call that gets this far, so one skipped item does not block the next one.
-                if (!DiskSpaceState.blnItemExist)
+                if (!DiskSpaceState.IsLowSpace)
                     blnRetValue = CreateAndSaveToMsg(objCreateParams, out szRetryFilePath);
 
                 // The flag is cleared whether or not a conversion ran. If an exception is thrown
                 // earlier in the try block, this line is skipped and the flag stays as it was.
-                DiskSpaceState.blnItemExist = false;
+                DiskSpaceState.IsLowSpace = false;
             }
             catch (Exception ex)
             {

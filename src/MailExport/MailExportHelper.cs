@@ -1010,7 +1010,7 @@ namespace MailExport
                 if (Convert.ToInt64(objDriveInfo.AvailableFreeSpace) < idrivefreespace)
                 {
                     RaiseLowDiskSpace();
-                    DiskSpaceState.blnItemExist = true;
+                    DiskSpaceState.IsLowSpace = true;
                 }
             }
             catch (Exception e)

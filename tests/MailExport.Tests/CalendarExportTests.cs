@@ -89,10 +89,10 @@ namespace MailExport.Tests
         [Fact]
         public void SaveCalendar_WhileLowSpaceIsFlagged_WritesNothingAndClearsTheFlag()
         {
-            DiskSpaceState.blnItemExist = true;
+            DiskSpaceState.IsLowSpace = true;
 
             Assert.False(new CalendarToMsgConverter().SaveCalendar(Params(Path.Combine(Dir, "out"), "Team Meeting"), out _, true));
-            Assert.False(DiskSpaceState.blnItemExist);
+            Assert.False(DiskSpaceState.IsLowSpace);
             Assert.Empty(Directory.GetFileSystemEntries(Dir));
         }
 
