@@ -464,8 +464,8 @@ namespace MailExport
         {
             #region Local Variable Declaration
 
-            string mFileExtension = string.Empty, mStrActualFileNameWithoutExt = string.Empty, fileToCreate = string.Empty, actualFileWithFullPath = string.Empty;
-            string mStrChangedAttachmentPath = string.Empty, trimmedByIndexOctalchars = string.Empty;
+            string mFileExtension = string.Empty, mStrActualFileNameWithoutExt = string.Empty, fileToCreate = string.Empty, actualFileName = string.Empty;
+            string mStrChangedAttachmentPath = string.Empty, numberedFileName = string.Empty;
             int intFileSuffixIndex = 0;
 
             #endregion
@@ -476,31 +476,31 @@ namespace MailExport
 
                 outputFileWithoutChange = RemoveInvalidPathChars(outputFileWithoutChange);
                 mFileExtension = outputFileWithoutChange.Substring(outputFileWithoutChange.LastIndexOf("."));
-                actualFileWithFullPath = outputFileWithoutChange.Substring(outputFileWithoutChange.LastIndexOf('\\') + 1);
+                actualFileName = outputFileWithoutChange.Substring(outputFileWithoutChange.LastIndexOf('\\') + 1);
 
                 mStrChangedAttachmentPath = outputFileWithoutChange.Substring(0, outputFileWithoutChange.LastIndexOf("\\"));
 
-                mStrActualFileNameWithoutExt = actualFileWithFullPath.Substring(0, actualFileWithFullPath.LastIndexOf('.')).Trim();
+                mStrActualFileNameWithoutExt = actualFileName.Substring(0, actualFileName.LastIndexOf('.')).Trim();
                 mStrActualFileNameWithoutExt = mStrActualFileNameWithoutExt.Trim(new char[] { '.' });
                 mStrActualFileNameWithoutExt = RemoveInvalidFileNameChars(mStrActualFileNameWithoutExt);
 
-                trimmedByIndexOctalchars = actualFileWithFullPath;
+                numberedFileName = actualFileName;
 
                 if (mFileExtension.ToLower() == ".html")
                 {
-                    fileToCreate = mStrChangedAttachmentPath + "\\" + mStrActualFileNameWithoutExt + "\\" + actualFileWithFullPath;
+                    fileToCreate = mStrChangedAttachmentPath + "\\" + mStrActualFileNameWithoutExt + "\\" + actualFileName;
                 }
                 else
                 {
-                    fileToCreate = mStrChangedAttachmentPath + "\\" + actualFileWithFullPath;
+                    fileToCreate = mStrChangedAttachmentPath + "\\" + actualFileName;
                 }
 
                 if (fileToCreate.Length > 255)
                 {
                     AppSettings.IssueFilePath = destDirPath + "\\" + AppSettings.IssueFolderName;
                     if (!Directory.Exists(AppSettings.IssueFilePath)) Directory.CreateDirectory(AppSettings.IssueFilePath);
-                    actualFileWithFullPath = fileToCreate.Substring(fileToCreate.LastIndexOf("\\") + 1).Trim();
-                    fileToCreate = AppSettings.IssueFilePath + "\\" + actualFileWithFullPath;
+                    actualFileName = fileToCreate.Substring(fileToCreate.LastIndexOf("\\") + 1).Trim();
+                    fileToCreate = AppSettings.IssueFilePath + "\\" + actualFileName;
 
                     if (fileToCreate.Length > 255)
                     {
@@ -510,7 +510,7 @@ namespace MailExport
                     }
 
                     mStrChangedAttachmentPath = fileToCreate.Substring(0, fileToCreate.LastIndexOf("\\")).Trim();
-                    actualFileWithFullPath = fileToCreate.Substring(fileToCreate.LastIndexOf("\\") + 1).Trim();
+                    actualFileName = fileToCreate.Substring(fileToCreate.LastIndexOf("\\") + 1).Trim();
                 }
 
                 if (mFileExtension.Equals(".html") || mFileExtension.Equals(".htm"))
@@ -530,7 +530,7 @@ namespace MailExport
                         try
                         {
                             Directory.CreateDirectory(mStrChangedAttachmentPath);
-                            fileToCreate = mStrChangedAttachmentPath + "\\" + actualFileWithFullPath;
+                            fileToCreate = mStrChangedAttachmentPath + "\\" + actualFileName;
                         }
                         catch (IOException ioEx)
                         {
@@ -546,13 +546,13 @@ namespace MailExport
                 {
                     try
                     {
-                        mStrActualFileNameWithoutExt = actualFileWithFullPath.Substring(0, actualFileWithFullPath.LastIndexOf("."));
+                        mStrActualFileNameWithoutExt = actualFileName.Substring(0, actualFileName.LastIndexOf("."));
 
                         if (File.Exists(fileToCreate))
                         {
                             intFileSuffixIndex++;
-                            trimmedByIndexOctalchars = mStrActualFileNameWithoutExt + "_" + intFileSuffixIndex.ToString();
-                            fileToCreate = fileToCreate.Substring(0, fileToCreate.LastIndexOf("\\")) + "\\" + trimmedByIndexOctalchars + mFileExtension;
+                            numberedFileName = mStrActualFileNameWithoutExt + "_" + intFileSuffixIndex.ToString();
+                            fileToCreate = fileToCreate.Substring(0, fileToCreate.LastIndexOf("\\")) + "\\" + numberedFileName + mFileExtension;
                         }
                         else
                         {
@@ -774,7 +774,7 @@ namespace MailExport
             return IsSuccessfulConversion;
         }
 
-        public bool ConvertEmlToMsg(string mStrEmlFileInfo, ref string mStrOutPutFilePath, bool isforceShortPath)
+        public bool ConvertEmlToMsg(string mStrEmlFilePath, ref string mStrOutPutFilePath, bool isforceShortPath)
         {
             MailBee.Outlook.MsgConvert objMsgConvertor = null;
             string mStrOutputFileWithoutChange = null;
@@ -782,7 +782,7 @@ namespace MailExport
 
             try
             {
-                if (!File.Exists(mStrEmlFileInfo)) return false;
+                if (!File.Exists(mStrEmlFilePath)) return false;
                 objMsgConvertor = new MailBee.Outlook.MsgConvert();
                 objMsgConvertor.MsgAsUnicode = true;
                 try
@@ -793,7 +793,7 @@ namespace MailExport
                     {
                         try
                         {
-                            objMsgConvertor.EmlToMsg(mStrEmlFileInfo, mStrOutputFileWithoutChange);
+                            objMsgConvertor.EmlToMsg(mStrEmlFilePath, mStrOutputFileWithoutChange);
                             mBlnIsValidPath = true;
                             mStrOutPutFilePath = mStrOutputFileWithoutChange;
                             break;
@@ -825,7 +825,7 @@ namespace MailExport
                         LowSpaceEvent.WaitOne();
                         LowSpaceEvent.Reset();
                         mStrOutputFileWithoutChange = GetUniqueFilePath(mStrOutPutFilePath);
-                        objMsgConvertor.EmlToMsg(mStrEmlFileInfo, mStrOutputFileWithoutChange);
+                        objMsgConvertor.EmlToMsg(mStrEmlFilePath, mStrOutputFileWithoutChange);
                     }
                 }
             }
@@ -846,24 +846,24 @@ namespace MailExport
 
         #endregion
 
-        private string TrimCharsInFileName(string folderName, int trimAmount)
+        private string TrimCharsInFileName(string fileName, int trimAmount)
         {
-            string trimmedByIndexOctalchars = null;
+            string trimmedFileName = null;
             try
             {
-                if (!string.IsNullOrEmpty(folderName))
+                if (!string.IsNullOrEmpty(fileName))
                 {
-                    string strFileExtension = folderName.Substring(folderName.LastIndexOf('.'));
-                    string newFolderName = null;
-                    if (folderName.Contains("."))
+                    string strFileExtension = fileName.Substring(fileName.LastIndexOf('.'));
+                    string fileNameWithoutExt = null;
+                    if (fileName.Contains("."))
                     {
-                        newFolderName = folderName.Substring(0, folderName.LastIndexOf('.'));
-                        if (!(newFolderName.Length > trimAmount))
-                            return folderName;
-                        trimmedByIndexOctalchars = newFolderName.Substring(0, newFolderName.Length - trimAmount) + strFileExtension;
+                        fileNameWithoutExt = fileName.Substring(0, fileName.LastIndexOf('.'));
+                        if (!(fileNameWithoutExt.Length > trimAmount))
+                            return fileName;
+                        trimmedFileName = fileNameWithoutExt.Substring(0, fileNameWithoutExt.Length - trimAmount) + strFileExtension;
                     }
                     else
-                        trimmedByIndexOctalchars = folderName;
+                        trimmedFileName = fileName;
 
 
                 }
@@ -873,19 +873,19 @@ namespace MailExport
                 AppSettings.Logger.Error("Methods -> TrimNCharsInFileName :: Error due to  " + e.Message);
                 AppSettings.Logger.Error("Stack Strace :: " + e.StackTrace);
             }
-            return trimmedByIndexOctalchars;
+            return trimmedFileName;
         }
 
         private string TrimCharsInFolderName(string folderName, int trimAmount)
         {
-            string trimmedByIndexOctalchars = null;
+            string trimmedFolderName = null;
             try
             {
                 if (!string.IsNullOrEmpty(folderName))
                 {
                     string strFileExtension = folderName.Substring(folderName.LastIndexOf('.'));
                     string MstrWithOutExt = folderName.Substring(0, folderName.LastIndexOf('\\'));
-                    trimmedByIndexOctalchars = trimmedByIndexOctalchars.Substring(0, trimmedByIndexOctalchars.Length - trimAmount);
+                    trimmedFolderName = trimmedFolderName.Substring(0, trimmedFolderName.Length - trimAmount);
                 }
             }
             catch (Exception e)
@@ -893,7 +893,7 @@ namespace MailExport
                 AppSettings.Logger.Error("Methods -> TrimNCharsInFileName :: Error due to  " + e.Message);
                 AppSettings.Logger.Error("Stack Strace :: " + e.StackTrace);
             }
-            return trimmedByIndexOctalchars;
+            return trimmedFolderName;
         }
 
         private void GetTempEmlFileName(ref string EmlTempfilename)
@@ -1256,7 +1256,7 @@ namespace MailExport
             return tempFolderPath;
         }
 
-        internal string CreateTempEmlFileWithHtmlBody(string creationHtmlBodyEmlFile, System.Collections.ArrayList attachmentsList, string tempEmlAttachmentFolderPath, string tempEmlFolderPath, string strRandom, out bool creationStatus)
+        internal string CreateTempEmlFileWithHtmlBody(string htmlBody, System.Collections.ArrayList attachmentsList, string tempEmlAttachmentFolderPath, string tempEmlFolderPath, string destinationFileName, out bool creationStatus)
         {
             string tempEmlHtmlBodyFilePath = null;
             Chilkat.Email objChkEmail = null;
@@ -1267,7 +1267,7 @@ namespace MailExport
 
 
                 objChkEmail = new Chilkat.Email();
-                objChkEmail.AddHtmlAlternativeBody(creationHtmlBodyEmlFile);
+                objChkEmail.AddHtmlAlternativeBody(htmlBody);
                 AddAttachmentsToChilkatEmail(ref objChkEmail, attachmentsList, tempEmlAttachmentFolderPath);
 
                 tempEmlHtmlBodyFilePath = tempEmlFolderPath.TrimEnd('\\') + "\\" + System.Guid.NewGuid().ToString() + ".eml";
@@ -1286,10 +1286,10 @@ namespace MailExport
                 {
                     objChkEmail = null;
                 }
-                creationHtmlBodyEmlFile = null;
+                htmlBody = null;
                 tempEmlFolderPath = null;
                 tempEmlAttachmentFolderPath = null;
-                strRandom = null;
+                destinationFileName = null;
                 attachmentsList = null;
             }
 
@@ -1452,11 +1452,11 @@ namespace MailExport
         #endregion
 
         #region "Mail - OutlookViewer"
-        internal string CreateTempEmlFile(string creationHtmlBodyEmlFile, System.Collections.ArrayList attachmentsList, string tempEmlAttachmentFolderPath, string tempEmlFolderPath, string strRandom, out bool creationStatus, bool useOwn)
+        internal string CreateTempEmlFile(string htmlBody, System.Collections.ArrayList attachmentsList, string tempEmlAttachmentFolderPath, string tempEmlFolderPath, string destinationFileName, out bool creationStatus, bool useOwn)
         {
 
             if (useOwn)
-                return CreateTempEmlFileWithHtmlBody(creationHtmlBodyEmlFile, attachmentsList, tempEmlAttachmentFolderPath, tempEmlFolderPath, strRandom, out creationStatus);
+                return CreateTempEmlFileWithHtmlBody(htmlBody, attachmentsList, tempEmlAttachmentFolderPath, tempEmlFolderPath, destinationFileName, out creationStatus);
             else
             {
                 string tempEmlHtmlBodyFilePath = null;
@@ -1466,7 +1466,7 @@ namespace MailExport
                 {
                     MailBee.Mime.MailMessage objBeeMailMsg = null;
                     objBeeMailMsg = new MailBee.Mime.MailMessage();
-                    objBeeMailMsg.BodyHtmlText = creationHtmlBodyEmlFile;
+                    objBeeMailMsg.BodyHtmlText = htmlBody;
                     AddAttachmentsToMailMessage(ref objBeeMailMsg, attachmentsList, tempEmlAttachmentFolderPath);
 
                     tempEmlHtmlBodyFilePath = tempEmlFolderPath.TrimEnd('\\') + "\\" + System.Guid.NewGuid().ToString() + ".eml";
@@ -1485,10 +1485,10 @@ namespace MailExport
                 }
                 finally
                 {
-                    creationHtmlBodyEmlFile = null;
+                    htmlBody = null;
                     tempEmlFolderPath = null;
                     tempEmlAttachmentFolderPath = null;
-                    strRandom = null;
+                    destinationFileName = null;
                     attachmentsList = null;
                 }
 
@@ -1742,9 +1742,9 @@ namespace MailExport
         #endregion
 
 
-        internal string BuildConversionOptions(string strOPLocation, bool mail_Sender, bool mail_To, bool mail_CC, bool mail_showBulletList, bool mail_sentrecieved, bool mail_showattachments, bool mail_showimages, bool mail_showHeaders, bool saveAttachmnts)
+        internal string BuildConversionOptions(string strOPLocation, bool mail_Sender, bool mail_To, bool mail_CC, bool mail_showSubject, bool mail_sentrecieved, bool mail_showattachments, bool mail_showimages, bool mail_showHeaders, bool saveAttachmnts)
         {
-            string pstGenerator = null;
+            string strOptions = null;
 
             string showSender = null;
             string showTo = null;
@@ -1815,7 +1815,7 @@ namespace MailExport
                 {
                     attachmentSaveStr = "";
                 }
-                if (!mail_showBulletList)
+                if (!mail_showSubject)
                 {
                     showSubject = "-subject:off";
                 }
@@ -1843,8 +1843,8 @@ namespace MailExport
                     showHeader = "-rfcheaders";
                 }
 
-                pstGenerator = strOPLocation + " " + showSender + " " + showTo + " " + showCC + " " + showDate + " " + showAttachment + attachmentSaveStr + " " + showSubject + " " + showImages + " -msg " + showHeader;
-                pstGenerator = pstGenerator.Trim();
+                strOptions = strOPLocation + " " + showSender + " " + showTo + " " + showCC + " " + showDate + " " + showAttachment + attachmentSaveStr + " " + showSubject + " " + showImages + " -msg " + showHeader;
+                strOptions = strOptions.Trim();
             }
             catch (Exception e)
             {
@@ -1863,15 +1863,15 @@ namespace MailExport
                 showHeader = null;
             }
 
-            return pstGenerator;
+            return strOptions;
         }
 
-        internal string GetAppointmentTypeName(AppoinmentType strAppointmentType)
+        internal string GetAppointmentTypeName(AppoinmentType appointmentType)
         {
             string strAppointmentTypeString = null;
             try
             {
-                switch (strAppointmentType)
+                switch (appointmentType)
                 {
                     case AppoinmentType.Appoinment:
                         strAppointmentTypeString = "Appoinment";
@@ -2009,10 +2009,10 @@ namespace MailExport
         internal void AppendRecurrenceProperties(Recurrence objRecurrence, ref StringBuilder strbuild_Html, Dictionary<string, CalendarItemInfo> dict_PropertyDetails)
         {
             Custom objCustomRecurrence = null;
-            Daily objObjDailyRecurrence = null;
-            Monthly objObjMonthlyRecurrence = null;
-            Weekly Objweekly = null;
-            Yearly objObjWeekly = null;
+            Daily objDailyRecurrence = null;
+            Monthly objMonthlyRecurrence = null;
+            Weekly objWeeklyRecurrence = null;
+            Yearly objYearlyRecurrence = null;
 
             try
             {
@@ -2028,23 +2028,23 @@ namespace MailExport
                     }
                     if (objRecurrence.DailyRecurrence != null)
                     {
-                        objObjDailyRecurrence = objRecurrence.DailyRecurrence;
-                        AppendPropertyRow(dict_PropertyDetails["Interval"].DisplayName, objObjDailyRecurrence.Interval, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["NoEndDate"].DisplayName, objObjDailyRecurrence.NoEndDate, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["Occurrence"].DisplayName, objObjDailyRecurrence.Occurrence, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["RepeatforUnit"].DisplayName, objObjDailyRecurrence.RepeatforUnit, ref strbuild_Html);
+                        objDailyRecurrence = objRecurrence.DailyRecurrence;
+                        AppendPropertyRow(dict_PropertyDetails["Interval"].DisplayName, objDailyRecurrence.Interval, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["NoEndDate"].DisplayName, objDailyRecurrence.NoEndDate, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["Occurrence"].DisplayName, objDailyRecurrence.Occurrence, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["RepeatforUnit"].DisplayName, objDailyRecurrence.RepeatforUnit, ref strbuild_Html);
                         AppendPropertyRow(dict_PropertyDetails["RepeatDates"].DisplayName, objRecurrence.RepeatDates, ref strbuild_Html);
                     }
                     if (objRecurrence.MonthlyRecurrence != null)
                     {
-                        objObjMonthlyRecurrence = objRecurrence.MonthlyRecurrence;
-                        AppendPropertyRow(dict_PropertyDetails["DayOfMonth"].DisplayName, objObjMonthlyRecurrence.DayOfMonth, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["Interval"].DisplayName, objObjMonthlyRecurrence.Interval, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["NoEndDate"].DisplayName, objObjMonthlyRecurrence.NoEndDate, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["Occurrence"].DisplayName, objObjMonthlyRecurrence.Occurrence, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["RecSubType"].DisplayName, objObjMonthlyRecurrence.RecSubType.ToString(), ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["RepeatforUnit"].DisplayName, objObjMonthlyRecurrence.RepeatforUnit, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["Week_Day"].DisplayName, objObjMonthlyRecurrence.Week_Day, ref strbuild_Html);
+                        objMonthlyRecurrence = objRecurrence.MonthlyRecurrence;
+                        AppendPropertyRow(dict_PropertyDetails["DayOfMonth"].DisplayName, objMonthlyRecurrence.DayOfMonth, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["Interval"].DisplayName, objMonthlyRecurrence.Interval, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["NoEndDate"].DisplayName, objMonthlyRecurrence.NoEndDate, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["Occurrence"].DisplayName, objMonthlyRecurrence.Occurrence, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["RecSubType"].DisplayName, objMonthlyRecurrence.RecSubType.ToString(), ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["RepeatforUnit"].DisplayName, objMonthlyRecurrence.RepeatforUnit, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["Week_Day"].DisplayName, objMonthlyRecurrence.Week_Day, ref strbuild_Html);
                         AppendPropertyRow(dict_PropertyDetails["RepeatDates"].DisplayName, objRecurrence.RepeatDates, ref strbuild_Html);
                     }
                     if (objRecurrence.MoveRecurrence != null)
@@ -2054,26 +2054,26 @@ namespace MailExport
                     }
                     if (objRecurrence.WeeklyRecurrence != null)
                     {
-                        Objweekly = objRecurrence.WeeklyRecurrence;
-                        AppendPropertyRow(dict_PropertyDetails["Interval"].DisplayName, Objweekly.Interval, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["NoEndDate"].DisplayName, Objweekly.NoEndDate, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["Occurrence"].DisplayName, Objweekly.Occurrence, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["RepeatforUnit"].DisplayName, Objweekly.RepeatforUnit, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["WeekDays"].DisplayName, Objweekly.WeekDays, ref strbuild_Html);
+                        objWeeklyRecurrence = objRecurrence.WeeklyRecurrence;
+                        AppendPropertyRow(dict_PropertyDetails["Interval"].DisplayName, objWeeklyRecurrence.Interval, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["NoEndDate"].DisplayName, objWeeklyRecurrence.NoEndDate, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["Occurrence"].DisplayName, objWeeklyRecurrence.Occurrence, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["RepeatforUnit"].DisplayName, objWeeklyRecurrence.RepeatforUnit, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["WeekDays"].DisplayName, objWeeklyRecurrence.WeekDays, ref strbuild_Html);
                         AppendPropertyRow(dict_PropertyDetails["RepeatDates"].DisplayName, objRecurrence.RepeatDates, ref strbuild_Html);
                     }
                     if (objRecurrence.YearlyRecurrence != null)
                     {
-                        objObjWeekly = objRecurrence.YearlyRecurrence;
-                        AppendPropertyRow(dict_PropertyDetails["DayOfMonth"].DisplayName, objObjWeekly.DayOfMonth, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["Interval"].DisplayName, objObjWeekly.Interval, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["MonthOfYearEnum"].DisplayName, objObjWeekly.MonthOfYearEnum.ToString(), ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["NoEndDate"].DisplayName, objObjWeekly.NoEndDate, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["Occurrence"].DisplayName, objObjWeekly.Occurrence, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["RecSubType"].DisplayName, objObjWeekly.RecSubType.ToString(), ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["RepeatforUnit"].DisplayName, objObjWeekly.RepeatforUnit, ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["WeekDaysEnum"].DisplayName, objObjWeekly.WeekDaysEnum.ToString(), ref strbuild_Html);
-                        AppendPropertyRow(dict_PropertyDetails["WeekEnum"].DisplayName, objObjWeekly.WeekEnum.ToString(), ref strbuild_Html);
+                        objYearlyRecurrence = objRecurrence.YearlyRecurrence;
+                        AppendPropertyRow(dict_PropertyDetails["DayOfMonth"].DisplayName, objYearlyRecurrence.DayOfMonth, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["Interval"].DisplayName, objYearlyRecurrence.Interval, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["MonthOfYearEnum"].DisplayName, objYearlyRecurrence.MonthOfYearEnum.ToString(), ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["NoEndDate"].DisplayName, objYearlyRecurrence.NoEndDate, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["Occurrence"].DisplayName, objYearlyRecurrence.Occurrence, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["RecSubType"].DisplayName, objYearlyRecurrence.RecSubType.ToString(), ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["RepeatforUnit"].DisplayName, objYearlyRecurrence.RepeatforUnit, ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["WeekDaysEnum"].DisplayName, objYearlyRecurrence.WeekDaysEnum.ToString(), ref strbuild_Html);
+                        AppendPropertyRow(dict_PropertyDetails["WeekEnum"].DisplayName, objYearlyRecurrence.WeekEnum.ToString(), ref strbuild_Html);
                         AppendPropertyRow(dict_PropertyDetails["RepeatDates"].DisplayName, objRecurrence.RepeatDates, ref strbuild_Html);
                     }
                 }
@@ -2087,10 +2087,10 @@ namespace MailExport
             {
                 objRecurrence = null;
                 objCustomRecurrence = null;
-                objObjDailyRecurrence = null;
-                objObjMonthlyRecurrence = null;
-                Objweekly = null;
-                objObjWeekly = null;
+                objDailyRecurrence = null;
+                objMonthlyRecurrence = null;
+                objWeeklyRecurrence = null;
+                objYearlyRecurrence = null;
                 dict_PropertyDetails = null;
             }
         }
@@ -2219,20 +2219,20 @@ namespace MailExport
             return strDateString;
         }
 
-        internal object GetFieldValue(object objSender, string strPropertyName)
+        internal object GetFieldValue(object objItem, string strPropertyName)
         {
-            object strRetValue = null;
+            object objRetValue = null;
             try
             {
-                Type objType = objSender.GetType();
+                Type objType = objItem.GetType();
                 if (objType.GetProperty(strPropertyName) != null)
                 {
-                    strRetValue = objType.GetProperty(strPropertyName).GetValue(objSender, null);
-                    if (strPropertyName == "Duration" && strRetValue != null)
+                    objRetValue = objType.GetProperty(strPropertyName).GetValue(objItem, null);
+                    if (strPropertyName == "Duration" && objRetValue != null)
                     {
-                        int timeInMinutes = int.Parse(strRetValue.ToString());
+                        int timeInMinutes = int.Parse(objRetValue.ToString());
                         TimeSpan objTimeSpan = TimeSpan.FromMinutes(timeInMinutes);
-                        strRetValue = objTimeSpan;
+                        objRetValue = objTimeSpan;
                     }
                 }
             }
@@ -2241,7 +2241,7 @@ namespace MailExport
                 AppSettings.Logger.Error("Methods->GetFieldValue :: ", e);
                 AppSettings.Logger.Error("StackTrace ::" + e.StackTrace);
             }
-            return strRetValue;
+            return objRetValue;
         }
 
         internal string ConvertRtfToPlainText(string Rtf)
@@ -2269,7 +2269,7 @@ namespace MailExport
 
         }
 
-        internal void AppendCustomProperties(System.Collections.Hashtable hashTableAttachmentPath, ref StringBuilder strbuild_Html)
+        internal void AppendCustomProperties(System.Collections.Hashtable hashTableCustomProperties, ref StringBuilder strbuild_Html)
         {
             string[] keys = null;
             object value = null;
@@ -2277,16 +2277,16 @@ namespace MailExport
             try
             {
 
-                if (hashTableAttachmentPath != null && hashTableAttachmentPath.Count > 0)
+                if (hashTableCustomProperties != null && hashTableCustomProperties.Count > 0)
                 {
-                    keys = new string[hashTableAttachmentPath.Count];
-                    hashTableAttachmentPath.Keys.CopyTo(keys, 0);
+                    keys = new string[hashTableCustomProperties.Count];
+                    hashTableCustomProperties.Keys.CopyTo(keys, 0);
 
                     for (int i = 0; i < keys.Length; i++)
                     {
                         try
                         {
-                            value = hashTableAttachmentPath[keys[i]];
+                            value = hashTableCustomProperties[keys[i]];
 
                             if (value != null)
                             {
@@ -2308,7 +2308,7 @@ namespace MailExport
             }
             finally
             {
-                hashTableAttachmentPath = null;
+                hashTableCustomProperties = null;
                 keys = null;
                 value = null;
             }
@@ -2411,28 +2411,28 @@ namespace MailExport
             return PropertyNameList;
         }
 
-        internal bool ValidateExtendedParameters(string strEMLFilePath, string destinationFilePath, GenericMessageItem genericMsgItem, string strCreatorEmail)
+        internal bool ValidateExtendedParameters(string strDestinationFolderPath, string strPreferredFileName, GenericMessageItem objMsgItem, string strTempStorageFolderPath)
         {
             bool blnIsValidParameters = true;
 
             try
             {
-                if (string.IsNullOrEmpty(strEMLFilePath))
+                if (string.IsNullOrEmpty(strDestinationFolderPath))
                 {
                     AppSettings.Logger.Error("Methods->ValidateParameters :: " + AppSettings.EmptyDestinationMessage);
                     blnIsValidParameters = false;
                 }
-                if (string.IsNullOrEmpty(destinationFilePath))
+                if (string.IsNullOrEmpty(strPreferredFileName))
                 {
                     AppSettings.Logger.Error("Methods->ValidateParameters :: " + AppSettings.EmptyFileNameMessage);
                     blnIsValidParameters = false;
                 }
-                if (genericMsgItem == null)
+                if (objMsgItem == null)
                 {
                     AppSettings.Logger.Error("Methods->ValidateParameters :: " + AppSettings.NullGenericItemMessage);
                     blnIsValidParameters = false;
                 }
-                if (string.IsNullOrEmpty(strCreatorEmail))
+                if (string.IsNullOrEmpty(strTempStorageFolderPath))
                 {
                     AppSettings.Logger.Error("Methods->ValidateParameters :: " + AppSettings.EmptyCreatorEmailMessage);
                     blnIsValidParameters = false;
@@ -2445,10 +2445,10 @@ namespace MailExport
             }
             finally
             {
-                strEMLFilePath = null;
-                destinationFilePath = null;
-                genericMsgItem = null;
-                strCreatorEmail = null;
+                strDestinationFolderPath = null;
+                strPreferredFileName = null;
+                objMsgItem = null;
+                strTempStorageFolderPath = null;
             }
             return blnIsValidParameters;
         }
