@@ -38,8 +38,6 @@ namespace MailExport
         {
             lockThreadObject = new object();
 
-            LowSpaceEvent = null;
-
             log4net.Config.XmlConfigurator.Configure();
             LowSpaceEvent = new AutoResetEvent(false);
         }
@@ -267,8 +265,6 @@ namespace MailExport
         {
 
             isAvailablePath = false;
-            string tmpOutPutFilePath = outPutFilePath;
-            string mStrSingleFilePath = null;
             string mStrFolderPath = null;
             string newFileName = null;
             string fileExtension = null;
@@ -276,7 +272,7 @@ namespace MailExport
 
             try
             {
-                if (!string.IsNullOrEmpty(tmpOutPutFilePath))
+                if (!string.IsNullOrEmpty(outPutFilePath))
                 {
 
                     if (!isforceShortPath)
@@ -300,7 +296,7 @@ namespace MailExport
                                     }
                                     else
                                     {
-                                        outPutFilePath = availFileName; ;
+                                        outPutFilePath = availFileName;
                                     }
 
                                 }
@@ -331,8 +327,7 @@ namespace MailExport
                 AppSettings.Logger.Error("Methods->GetShortFilePathIfExceedsLongPath :: " + ex.Message);
                 AppSettings.Logger.Error("Stack Strace :: " + ex.StackTrace);
             }
-            mStrSingleFilePath = outPutFilePath;
-            return mStrSingleFilePath;
+            return outPutFilePath;
         }
 
         private bool EnsureFolderPath(ref string outPutFilePath)
@@ -429,7 +424,6 @@ namespace MailExport
 
         public static string RemoveInvalidPathChars(string outputFileWithoutChange)
         {
-            String extension = outputFileWithoutChange;
             string TempOutputFilePath = null, fileOnlyPath = null;
 
 
@@ -721,8 +715,7 @@ namespace MailExport
                         }
                         else
                         {
-                            string outputFilePathWithoutChange = targetFilePath;
-                            outputFilePathWithoutChange = outputFilePathWithoutChange.Remove(outputFilePathWithoutChange.LastIndexOf(".msg"), 4);
+                            string outputFilePathWithoutChange = targetFilePath.Remove(targetFilePath.LastIndexOf(".msg"), 4);
                             int duplicateFileIndex = 0;
 
                             while (File.Exists(outputFilePathWithoutChange + "(" + (++duplicateFileIndex).ToString() + ").msg"))
@@ -997,7 +990,6 @@ namespace MailExport
         {
             try
             {
-                int idrivefreespace = neededSize;
                 string sPathRoot = null;
                 DriveInfo objDriveInfo = null;
 
@@ -1007,7 +999,7 @@ namespace MailExport
 
                 }
                 objDriveInfo = new DriveInfo(sPathRoot);
-                if (Convert.ToInt64(objDriveInfo.AvailableFreeSpace) < idrivefreespace)
+                if (objDriveInfo.AvailableFreeSpace < neededSize)
                 {
                     RaiseLowDiskSpace();
                     DiskSpaceState.IsLowSpace = true;
@@ -1088,7 +1080,6 @@ namespace MailExport
                             }
                         }
                         string baseFileName = mStrFileName;
-                        newFileName = mStrFileName;
                         while (File.Exists(strFolderPath.TrimEnd('\\') + "\\" + baseFileName + mStExt))
                         {
                             reNameIndex++;
@@ -1190,7 +1181,6 @@ namespace MailExport
         internal bool CreateMsgFileAlternate(CreateParams createParams, out string MsgPath, string emlSourceFilePath, bool forceShortPath)
         {
             bool success = false;
-            bool forceShortpath2 = forceShortPath;
             string outputPath = null;
             MsgPath = null;
             bool blnIsShortPath = false;
@@ -1204,7 +1194,7 @@ namespace MailExport
                 blnIsShortPath = false;
                 outputPath = ShortenPathIfLong(createParams.ShortFolderPath, createParams.DestinationFolderPath.TrimEnd('\\') + "\\" + createParams.DestinationFileNameWithoutExtension + AppSettings.MsgExtension, false, out blnIsShortPath);
 
-                success = ConvertEmlToMsg(emlSourceFilePath, ref outputPath, forceShortpath2);
+                success = ConvertEmlToMsg(emlSourceFilePath, ref outputPath, forceShortPath);
 
                 if (!success)
                 {
@@ -1212,7 +1202,7 @@ namespace MailExport
                     outputPath = ShortenPathIfLong(createParams.ShortFolderPath, createParams.DestinationFolderPath.TrimEnd('\\') + "\\" + createParams.DestinationFileNameWithoutExtension + AppSettings.MsgExtension, true, out blnIsShortPath);
 
 
-                    success = ConvertEmlToMsg(emlSourceFilePath, ref outputPath, forceShortpath2);
+                    success = ConvertEmlToMsg(emlSourceFilePath, ref outputPath, forceShortPath);
                 }
 
                 MsgPath = outputPath;
@@ -2161,7 +2151,7 @@ namespace MailExport
         {
             try
             {
-                if (fieldValue != null && !string.IsNullOrEmpty(Convert.ToString(fieldValue.ToString())))
+                if (fieldValue != null && !string.IsNullOrEmpty(fieldValue.ToString()))
                 {
                     string strFieldValue = null;
                     if (fieldValue != null)
@@ -2172,9 +2162,9 @@ namespace MailExport
                         }
                     }
 
-                    if (fieldValue != null && !string.IsNullOrEmpty(Convert.ToString(fieldValue.ToString())))
+                    if (fieldValue != null && !string.IsNullOrEmpty(fieldValue.ToString()))
                     {
-                        strFieldValue = Convert.ToString(fieldValue.ToString());
+                        strFieldValue = fieldValue.ToString();
                     }
                     if (!string.IsNullOrEmpty(strFieldValue))
                     {
@@ -2355,9 +2345,7 @@ namespace MailExport
             bool blnValueForPropertySelected = true;
             try
             {
-                string mFilePath = xmlFilePath;
-
-                if (File.Exists(mFilePath))
+                if (File.Exists(xmlFilePath))
                 {
                     FileProtection objFileProtection = new FileProtection();
                     string strXMLEncString = objFileProtection.DecryptXMLFile(xmlFilePath);
@@ -2400,7 +2388,7 @@ namespace MailExport
                 }
                 else
                 {
-                    AppSettings.Logger.Error("Methods->GetPropertyDetailsFromXMLFile :: " + AppSettings.FileNotFoundMessage + " at location " + mFilePath);
+                    AppSettings.Logger.Error("Methods->GetPropertyDetailsFromXMLFile :: " + AppSettings.FileNotFoundMessage + " at location " + xmlFilePath);
                 }
             }
             catch (Exception e)
