@@ -261,10 +261,10 @@ namespace MailExport
             return fileNameToCreate;
         }
 
-        internal string ShortenPathIfLong(string strDestinationFolderPath, string outPutFilePath, bool isforceShortPath, out bool isAvailablePath)
+        internal string ShortenPathIfLong(string strDestinationFolderPath, string outPutFilePath, bool isforceShortPath, out bool isPathChanged)
         {
 
-            isAvailablePath = false;
+            isPathChanged = false;
             string mStrFolderPath = null;
             string newFileName = null;
             string fileExtension = null;
@@ -283,8 +283,8 @@ namespace MailExport
                             newFileName = outPutFilePath.Substring(outPutFilePath.LastIndexOf('\\') + 1);
                             newFileName = newFileName.Substring(0, newFileName.LastIndexOf('.'));
                             fileExtension = outPutFilePath.Substring(outPutFilePath.LastIndexOf('.'));
-                            isAvailablePath = IsLongFilePath(outPutFilePath);
-                            if (isAvailablePath)
+                            isPathChanged = IsLongFilePath(outPutFilePath);
+                            if (isPathChanged)
                             {
                                 string availFileName = GetShortFilePath(mStrFolderPath, newFileName, fileExtension);
                                 bool blnIsPathCheck = IsLongFilePath(availFileName);
@@ -309,14 +309,14 @@ namespace MailExport
                         }
                         else
                         {
-                            isAvailablePath = true;
+                            isPathChanged = true;
                             string tmpExt = outPutFilePath.Substring(outPutFilePath.LastIndexOf('.'));
                             outPutFilePath = GetAvailableFileName(strDestinationFolderPath, outPutFilePath, tmpExt);
                         }
                     }
                     else
                     {
-                        isAvailablePath = true;
+                        isPathChanged = true;
                         string tmpExt = outPutFilePath.Substring(outPutFilePath.LastIndexOf('.'));
                         outPutFilePath = GetAvailableFileName(strDestinationFolderPath, outPutFilePath, tmpExt);
                     }
